@@ -373,10 +373,11 @@ public readonly struct QDate : IEquatable<QDate>, IComparable<QDate>, IComparabl
     private static readonly int YearDigits = MaxYear.ToString(CultureInfo.InvariantCulture).Length;
 
     /// <summary>
-    /// Converts a Gregorian date; the inverse of <see cref="ToDateTime"/>.
+    /// Converts a Gregorian date; the inverse of <see cref="ToDateTime"/>. Throws for December 21
+    /// to 31 of Gregorian 9999, which are past <see cref="MaxValue"/>.
     /// </summary>
     public static QDate FromDateTime(DateTime value)
-        => new(CivilDate.ToDayNumber(value.Year, value.Month, value.Day) - MinCivilDay, true);
+        => FromGregorian(value.Year, value.Month, value.Day);
 
     /// <summary>
     /// The corresponding <see cref="DateTime"/>. Throws for days outside
