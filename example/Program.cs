@@ -12,7 +12,9 @@ internal static class Program
     {
         if (args.Length == 0)
         {
-            Print(DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), QDate.Today);
+            // One clock read, so the Gregorian and Q dates printed are the same day at midnight too.
+            DateTime today = DateTime.Today;
+            Print(today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), QDate.FromDateTime(today));
             return 0;
         }
 
