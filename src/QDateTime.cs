@@ -138,10 +138,10 @@ public readonly struct QDateTime : IEquatable<QDateTime>, IComparable<QDateTime>
     public int Millisecond => (int)(_timeTicks / TimeSpan.TicksPerMillisecond % 1000);
 
     /// <summary>
-    /// Ticks since the first tick of Q year 1; the long cast stops the day-count product from
-    /// overflowing int.
+    /// Ticks since the first tick of Q year 1; TicksPerDay is long, so the day-count product
+    /// cannot overflow int.
     /// </summary>
-    private long TotalTicks => (long)_date.DayNumber * TimeSpan.TicksPerDay + _timeTicks;
+    private long TotalTicks => _date.DayNumber * TimeSpan.TicksPerDay + _timeTicks;
 
     private static QDateTime FromTotalTicks(long totalTicks)
     {
