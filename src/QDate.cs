@@ -401,10 +401,9 @@ public readonly struct QDate : IEquatable<QDate>, IComparable<QDate>, IComparabl
     /// </summary>
     public bool TryToDateTime(out DateTime result)
     {
-        int gregorianYear, gregorianMonth, gregorianDay;
         // CivilDate handles the whole Q range, also the years before Gregorian 1 that DateTime
         // cannot hold.
-        CivilDate.FromDayNumber(CivilDayNumber, out gregorianYear, out gregorianMonth, out gregorianDay);
+        CivilDate.FromDayNumber(CivilDayNumber, out int gregorianYear, out int gregorianMonth, out int gregorianDay);
         // DateTime only holds years 1 to 9999; all Q years before 10002 are partly or fully before
         // Gregorian 1.
         if (gregorianYear is < 1 or > 9999)
