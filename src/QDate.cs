@@ -562,7 +562,8 @@ public readonly struct QDate : IEquatable<QDate>, IComparable<QDate>, IComparabl
 
         // Checked here too so that bad input gives false instead of an exception from the
         // constructor.
-        if (year < MinYear || year > MaxYear || monthNumber is < 1 or > 14
+        if (year < MinYear || year > MaxYear
+            || (QMonth)monthNumber is < QMonth.March or > QMonth.Intermission
             || day < 1 || day > QCalendarSystem.DaysInMonth(year, (QMonth)monthNumber))
         {
             return false;
