@@ -94,11 +94,11 @@ public static class QCalendarSystem
 
         // Shifting to 0-based before dividing keeps day 28 in its own month: (28 - 1) / 28 is 0,
         // so March, while day 29 gives 1, April day 1.
-        int zeroBased = (dayOfYear - 1) / DaysPerMonth;
-        month = (QMonth)(zeroBased + 1);
+        int monthIndex = (dayOfYear - 1) / DaysPerMonth;
+        month = (QMonth)(monthIndex + 1);
         // Day-of-month is the remainder after whole earlier months: day-of-year 30 gives month
         // index 1 and 30 - 28 = 2, April 2.
-        dayOfMonth = dayOfYear - zeroBased * DaysPerMonth;
+        dayOfMonth = dayOfYear - monthIndex * DaysPerMonth;
     }
 
     /// <summary>Inverse of <see cref="SplitDayOfYear"/>; does not check that the month and day agree.</summary>

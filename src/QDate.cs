@@ -266,10 +266,10 @@ public readonly struct QDate : IEquatable<QDate>, IComparable<QDate>, IComparabl
         // FloorDiv rather than / so that going back: March minus 1 month gives index -1, year -1,
         // month 12, Quenary.
         int yearDelta = FloorDiv(monthIndex, QCalendarSystem.MonthsPerYear);
-        int newMonthZero = monthIndex - yearDelta * QCalendarSystem.MonthsPerYear;
+        int newMonthIndex = monthIndex - yearDelta * QCalendarSystem.MonthsPerYear;
         // Regular months all have 28 days, so the day always exists; the constructor throws if the
         // year goes out of range.
-        return new QDate(year + yearDelta, (QMonth)(newMonthZero + 1), day);
+        return new QDate(year + yearDelta, (QMonth)(newMonthIndex + 1), day);
     }
 
     /// <summary>
